@@ -1,0 +1,18 @@
+using System;
+using System.Configuration;
+using System.IO;
+
+namespace FT
+{
+    public static class LogWriter
+    {
+        // Appends one time-stamped line to the day's log file of the module, in the LogPath folder.
+        public static void WriteLog(string page, string method, string message, string module)
+        {
+            string logFolder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ConfigurationManager.AppSettings["LogPath"]);
+            Directory.CreateDirectory(logFolder);
+            File.AppendAllText(Path.Combine(logFolder, module + "_" + DateTime.Now.ToString("yyyyMMdd") + ".log"),
+                DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff") + " | " + page + " | " + method + " | " + message + Environment.NewLine);
+        }
+    }
+}
