@@ -6,7 +6,7 @@ cd "$(dirname "$0")"
 dotnet build src/Web.csproj
 mkdir -p run
 service mariadb start
-for script in db/*.sql; do [ -e "$script" ] && mysql < "$script"; done
+mysql < db/gtd.sql
 mysql -e "CREATE USER IF NOT EXISTS gtd IDENTIFIED BY 'gtd'; GRANT ALL ON gtd.* TO gtd;"
 pkill -f fastcgi-mono-server4 || true
 pkill -x nginx || true

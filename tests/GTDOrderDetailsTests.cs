@@ -52,8 +52,9 @@ public class GTDOrderDetailsTests
 
         int feLogLength = Log("FE").Length;
         Assert.Equal("", Get(query));
-        Assert.Contains("DBPWD=****&cmd=1&gid=" + marker, Log("ErrorLog"));
-        Assert.DoesNotContain("secret" + marker, Log("ErrorLog"));
+        string parameterLog = Log("ErrorLog");
+        Assert.Contains("DBPWD=****&cmd=1&gid=" + marker, parameterLog);
+        Assert.DoesNotContain("secret" + marker, parameterLog);
         Assert.Contains("Page_Load | MySqlConnector.MySqlException (0x80004005): Access denied", Log("FE").Substring(feLogLength));
     }
 

@@ -10,9 +10,10 @@ namespace FT
         public static void WriteLog(string page, string method, string message, string module)
         {
             string logFolder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ConfigurationManager.AppSettings["LogPath"]);
+            DateTime now = DateTime.Now;
             Directory.CreateDirectory(logFolder);
-            File.AppendAllText(Path.Combine(logFolder, module + "_" + DateTime.Now.ToString("yyyyMMdd") + ".log"),
-                DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff") + " | " + page + " | " + method + " | " + message + Environment.NewLine);
+            File.AppendAllText(Path.Combine(logFolder, module + "_" + now.ToString("yyyyMMdd") + ".log"),
+                now.ToString("yyyy-MM-dd HH:mm:ss.fff") + " | " + page + " | " + method + " | " + message + Environment.NewLine);
         }
     }
 }
