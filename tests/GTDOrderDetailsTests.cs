@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Security.Cryptography;
@@ -69,6 +70,10 @@ public class GTDOrderDetailsTests
 
         Assert.Equal("##3#3#12-03-2026#10:01:00#GTD1002#NSE#TCS#EQ#SELL#10#3900.00#0.00#0.00#0.00#Active#Open#10#0#0##",
             Get("DBIP=127.0.0.1&DBName=gtd&DBUID=gtd&DBPWD=gtd&cmd=1&uid=U1&pg=2&cnt=2"));
+
+        Process.Start("mysql", "-e \"CREATE USER IF NOT EXISTS gtdsemicolon IDENTIFIED BY 'gtd;gtd'; GRANT ALL ON gtd.* TO gtdsemicolon\"").WaitForExit();
+        Assert.StartsWith("##1#1#12-01-2026#11:30:00#GTD2001#",
+            Get("DBIP=127.0.0.1&DBName=gtd&DBUID=gtdsemicolon&DBPWD=gtd%3Bgtd&cmd=1&uid=U2&pg=1&cnt=10"));
     }
 
     [Fact]

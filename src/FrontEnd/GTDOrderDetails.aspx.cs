@@ -225,7 +225,7 @@ public partial class FrontEnd_GTDOrderDetails : System.Web.UI.Page
 
                 string strMemberConnString = string.Empty;
 
-                strMemberConnString = "Server=" + DBIP + "; DataBase=" + DBName + "; Uid=" + DBUID + "; Pwd=" + DBPWD;
+                strMemberConnString = new System.Data.Common.DbConnectionStringBuilder { { "Server", DBIP }, { "DataBase", DBName }, { "Uid", DBUID }, { "Pwd", DBPWD } }.ConnectionString;
                 Database dbCM = DatabaseFactory.CreateDatabase(strMemberConnString, true);
 
                 if (cmd == "1")
