@@ -4,6 +4,7 @@ using System.IO;
 using System.Net;
 using System.Security.Cryptography;
 using System.Text;
+using System.Threading.Tasks;
 using System.Web;
 using Xunit;
 
@@ -74,6 +75,17 @@ public class GTDOrderDetailsTests
         Process.Start("mysql", "-e \"CREATE USER IF NOT EXISTS gtdsemicolon IDENTIFIED BY 'gtd;gtd'; GRANT ALL ON gtd.* TO gtdsemicolon\"").WaitForExit();
         Assert.StartsWith("##1#1#12-01-2026#11:30:00#GTD2001#",
             Get("DBIP=127.0.0.1&DBName=gtd&DBUID=gtdsemicolon&DBPWD=gtd%3Bgtd&cmd=1&uid=U2&pg=1&cnt=10"));
+
+        ServicePointManager.DefaultConnectionLimit = 16;
+        Task<string>[] answers = new Task<string>[64];
+        for (int i = 0; i < answers.Length; i++)
+        {
+            answers[i] = new WebClient().DownloadStringTaskAsync(Page + Login + "cmd=1&uid=U2");
+        }
+        foreach (Task<string> answer in answers)
+        {
+            Assert.StartsWith("##1#1#12-01-2026#11:30:00#GTD2001#", answer.Result);
+        }
     }
 
     [Fact]
