@@ -69,12 +69,12 @@ public partial class FrontEnd_GTDOrderDetails : System.Web.UI.Page
         {
             try
             {
-                string queryStringType = Convert.ToString(Request.QueryString["type"]);
+                string queryStringType = Request.QueryString["type"];
                 if (queryStringType == "1" || queryStringType == "2")
                 {
                     if (Request.QueryString["enct"] != null)
                     {
-                        string encryptedQueryString = Convert.ToString(Request.QueryString["enct"]);
+                        string encryptedQueryString = Request.QueryString["enct"];
                         if (queryStringType == "1")
                         {
                             string strdecodedPara = string.Empty;
@@ -270,7 +270,7 @@ public partial class FrontEnd_GTDOrderDetails : System.Web.UI.Page
 
                     for (int j = 0; j < colseqarray.Length; j++)
                     {
-                        dtNew.Columns.Add(colseqarray[j].Trim().ToString());
+                        dtNew.Columns.Add(colseqarray[j].Trim());
                     }
                 }
 
@@ -286,10 +286,10 @@ public partial class FrontEnd_GTDOrderDetails : System.Web.UI.Page
 
                         for (int j = 0; j < colseqarray.Length; j++)
                         {
-                            dtNew.Rows[i][colseqarray[j].Trim().ToString()] = dsRes.Tables[0].Rows[i][colseqarray[j].Trim().ToString()];
+                            dtNew.Rows[i][colseqarray[j].Trim()] = dsRes.Tables[0].Rows[i][colseqarray[j].Trim()];
                         }
                     }
-                    strRes = FT.FECommonMethod.ProcessDataTable(dtNew, Convert.ToString(colsep), Convert.ToString(rowsep));
+                    strRes = FT.FECommonMethod.ProcessDataTable(dtNew, colsep, rowsep);
                     Response.Write(strRes);
                     
                     return true;
