@@ -223,9 +223,7 @@ public partial class FrontEnd_GTDOrderDetails : System.Web.UI.Page
                     dt = strmm + "/" + strdd + "/" + stryyyy;
                 }
 
-                string strMemberConnString = string.Empty;
-
-                strMemberConnString = new System.Data.Common.DbConnectionStringBuilder { { "Server", DBIP }, { "DataBase", DBName }, { "Uid", DBUID }, { "Pwd", DBPWD } }.ConnectionString;
+                string strMemberConnString = new System.Data.Common.DbConnectionStringBuilder { { "Server", DBIP }, { "DataBase", DBName }, { "Uid", DBUID }, { "Pwd", DBPWD } }.ConnectionString;
                 Database dbCM = DatabaseFactory.CreateDatabase(strMemberConnString, true);
 
                 if (cmd == "1")
@@ -259,11 +257,7 @@ public partial class FrontEnd_GTDOrderDetails : System.Web.UI.Page
                     }
                 }
 
-                string[] colseqarray;
-
-                string coldatatrim = colSeq.Trim();
-
-                colseqarray = coldatatrim.Split('|');
+                string[] colseqarray = colSeq.Trim().Split('|');
 
                 if (colseqarray.Length > 1)
                 {
